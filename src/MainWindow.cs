@@ -72,10 +72,10 @@ public partial class MainWindow {
             this.TitleBar.Settingsb.Click += (o, args) => {
                 this.disable();
                 this.settings.Visibility = Visibility.Visible;
-                // Polls every millisecond until the settings view hides itself, then re-enables
-                // the main view on the UI thread.
+                // Polls every millisecond, reading Visibility through the Dispatcher, until the
+                // settings view hides itself, then re-enables the main view on the UI thread.
                 Thread t = new(() => {
-                    while (this.settings.Visibility == Visibility.Visible) {
+                    while (this.Dispatcher.Invoke(() => this.settings.Visibility) == Visibility.Visible) {
                         Thread.Sleep(1);
                     }
 
@@ -89,9 +89,10 @@ public partial class MainWindow {
             // Placeholder value shown until checkPercent computes the real score.
             this.circleControl.progressbar.Percentage = 65;
             // Initial non-forced reload; the reload after InitializationDone repeats it with
-            // animations disabled.
+            // animations disabled, forced so that it waits for the initial one instead of being
+            // skipped.
             this.reloadFeatureList(false, false);
-            this.winAntiSpy.InitializationDone += (senderx, ex) => { this.reloadFeatureList(false, true); };
+            this.winAntiSpy.InitializationDone += (senderx, ex) => { this.reloadFeatureList(true, true); };
 
             // The one-click screen appears automatically only on first run; showOneClickScreen
             // sets the flag.
@@ -131,8 +132,8 @@ public partial class MainWindow {
         mb.Topmost = true;
 
         Thread t = new(() => {
-            // The poll reads mb.Visibility from a non-UI thread.
-            while (mb != null && mb.Visibility == Visibility.Visible) {
+            // This thread isn't the UI thread, so the poll reads mb.Visibility through the Dispatcher.
+            while (mb != null && this.Dispatcher.Invoke(() => mb.Visibility) == Visibility.Visible) {
                 Thread.Sleep(1);
             }
 
@@ -144,10 +145,12 @@ public partial class MainWindow {
 
     private void showOneClickScreen() {
         this.disable();
+        // A preset's warning may have hidden the screen's grid.
+        this.oneclickscreenwindow.Visibility = Visibility.Visible;
         this.oneclickscreen.Visibility = Visibility.Visible;
 
         Thread t = new(() => {
-            while (this.oneclickscreen.Visibility == Visibility.Visible) {
+            while (this.Dispatcher.Invoke(() => this.oneclickscreen.Visibility) == Visibility.Visible) {
                 Thread.Sleep(1);
             }
 
@@ -438,9 +441,8 @@ public partial class MainWindow {
                                                     btn.showRestartAppDialog += (sender, e) => {
                                                         if (!this.Dispatcher.CheckAccess()) {
                                                             this.Dispatcher.Invoke(() => {
-                                                                // Uses the static thisInstance rather than this; the
-                                                                // handler does nothing useful unless thisInstance
-                                                                // has been assigned.
+                                                                // Uses the static thisInstance, which App assigns,
+                                                                // rather than this.
                                                                 thisInstance.showMessageBox(Helper.L.g("FeatureWarning"), Helper.L.g("reboot" + ".restartappToolTip"));
                                                             });
                                                         }
