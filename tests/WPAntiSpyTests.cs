@@ -76,7 +76,10 @@ public class WPAntiSpyTests {
             Assert.True(calledAtOnce);
         }
         finally {
-            Registry.LocalMachine.DeleteSubKeyTree(created ?? package);
+            // Removes only what this test created.
+            if (created != null) {
+                Registry.LocalMachine.DeleteSubKeyTree(created);
+            }
         }
     }
 
