@@ -285,8 +285,8 @@ public partial class MainWindow {
     /// then rebuilds the list again from scratch.
     /// </summary>
     private void reloadFeatureList(bool forceenter = false, bool disableanimations = true) => App.tp.addThreadAndStart(new Thread(() => {
+        bool gotLock = false;
         try {
-            bool gotLock = false;
             if (forceenter) {
                 Monitor.Enter(this.reloadLock);
                 gotLock = true;
@@ -496,14 +496,16 @@ public partial class MainWindow {
                 Application.Current.Dispatcher.Invoke(() => {
                     this.checkPercent();
                 });
-                // The lock is released only on this path; an exception thrown outside the
-                // per-category try after entering leaves reloadLock held, so later non-forced
-                // reloads skip and forced ones block.
-                Monitor.Exit(this.reloadLock);
             }
         }
         catch (Exception ex) {
             AbstractApplication.Log.Error("An error occured:", ex);
+        }
+        finally {
+            // Released on every path, so an exception after entering doesn't leave reloadLock held.
+            if (gotLock) {
+                Monitor.Exit(this.reloadLock);
+            }
         }
     }));
 
