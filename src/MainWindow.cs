@@ -322,165 +322,160 @@ public partial class MainWindow {
                                 // it), and 0 on either bound means unbounded.
                                 if (actionObject.MaxWindowsVersion == 0 || OSVersionInfo.BuildVersion < actionObject.MaxWindowsVersion) {
                                     if (actionObject.MinWindowsVersion == 0 || OSVersionInfo.BuildVersion >= actionObject.MinWindowsVersion) {
-                                        // An object with both a min and a max set is never listed,
-                                        // even when the build lies inside the range; only
-                                        // one-sided or unbounded objects get a switch.
-                                        if (actionObject.MinWindowsVersion == 0 || actionObject.MaxWindowsVersion == 0) {
-                                            if (actionObject.Category == category) {
-                                                SwitchButtonCTL? btn = null;
-                                                // IsSet is queried on this worker thread before the
-                                                // dispatcher call, so the possibly slow check does
-                                                // not block the UI thread.
-                                                WPState.StatusType actionObjectIsSetState = actionObject.IsSet().status;
-                                                Application.Current.Dispatcher.Invoke(() => {
-                                                    btn = new SwitchButtonCTL(SwitchButtonCTL.CheckboxType.normal, actionObject);
-                                                    if (actionObject.Category == ActionObject.CategoryType.updates) {
-                                                        if (disableanimations) {
-                                                            btn.setLoadingAnimation(false);
-                                                        }
-                                                        else {
-                                                            btn.setLoadingAnimation(true);
-                                                        }
+                                        if (actionObject.Category == category) {
+                                            SwitchButtonCTL? btn = null;
+                                            // IsSet is queried on this worker thread before the
+                                            // dispatcher call, so the possibly slow check does
+                                            // not block the UI thread.
+                                            WPState.StatusType actionObjectIsSetState = actionObject.IsSet().status;
+                                            Application.Current.Dispatcher.Invoke(() => {
+                                                btn = new SwitchButtonCTL(SwitchButtonCTL.CheckboxType.normal, actionObject);
+                                                if (actionObject.Category == ActionObject.CategoryType.updates) {
+                                                    if (disableanimations) {
+                                                        btn.setLoadingAnimation(false);
                                                     }
-                                                    try {
-                                                        if (actionObject.CurrentState == ActionObject.States.On) {
+                                                    else {
+                                                        btn.setLoadingAnimation(true);
+                                                    }
+                                                }
+                                                try {
+                                                    if (actionObject.CurrentState == ActionObject.States.On) {
+                                                        btn.setChecked(true);
+                                                    }
+                                                    else if (actionObject.CurrentState == ActionObject.States.Off) {
+                                                        btn.setChecked(false);
+                                                    }
+
+                                                    // With Default or NotSet state, a RecommendedState
+                                                    // of None decides the checkmark directly: checked
+                                                    // for Default, unchecked for NotSet.
+                                                    if (actionObject.CurrentState == ActionObject.States.Default) {
+                                                        if (actionObject.RecommendedState == ActionObject.States.None) {
                                                             btn.setChecked(true);
                                                         }
-                                                        else if (actionObject.CurrentState == ActionObject.States.Off) {
+                                                        else if (actionObject.CurrentState == actionObject.RecommendedState) {
+                                                            btn.setChecked(true);
+                                                        }
+                                                        else {
                                                             btn.setChecked(false);
                                                         }
-
-                                                        // With Default or NotSet state, a RecommendedState
-                                                        // of None decides the checkmark directly: checked
-                                                        // for Default, unchecked for NotSet.
-                                                        if (actionObject.CurrentState == ActionObject.States.Default) {
-                                                            if (actionObject.RecommendedState == ActionObject.States.None) {
-                                                                btn.setChecked(true);
-                                                            }
-                                                            else if (actionObject.CurrentState == actionObject.RecommendedState) {
-                                                                btn.setChecked(true);
-                                                            }
-                                                            else {
-                                                                btn.setChecked(false);
-                                                            }
+                                                    }
+                                                    else if (actionObject.CurrentState == ActionObject.States.NotSet) {
+                                                        if (actionObject.RecommendedState == ActionObject.States.None) {
+                                                            btn.setChecked(false);
                                                         }
-                                                        else if (actionObject.CurrentState == ActionObject.States.NotSet) {
-                                                            if (actionObject.RecommendedState == ActionObject.States.None) {
-                                                                btn.setChecked(false);
-                                                            }
-                                                            else if (actionObject.CurrentState == actionObject.RecommendedState) {
-                                                                btn.setChecked(true);
-                                                            }
-                                                            else {
-                                                                btn.setChecked(false);
-                                                            }
-                                                        }
-
-                                                        // A status of notset disables the switch so the user
-                                                        // cannot toggle it.
-                                                        if (actionObjectIsSetState == WPState.StatusType.notset) {
-                                                            btn.IsEnabled = false;
+                                                        else if (actionObject.CurrentState == actionObject.RecommendedState) {
+                                                            btn.setChecked(true);
                                                         }
                                                         else {
-                                                            btn.IsEnabled = true;
+                                                            btn.setChecked(false);
                                                         }
                                                     }
-                                                    catch (Exception ex) {
-                                                        AbstractApplication.Log.Error("An error occured on checking a feature:", ex);
-                                                    }
 
-                                                    if (category == ActionObject.CategoryType.updates) {
-                                                        btn.Text.Content = Helper.L.g(actionObject.Name);
+                                                    // A status of notset disables the switch so the user
+                                                    // cannot toggle it.
+                                                    if (actionObjectIsSetState == WPState.StatusType.notset) {
+                                                        btn.IsEnabled = false;
                                                     }
                                                     else {
-                                                        btn.Text.Content = Helper.L.g(actionObject.Feature.ToString());
+                                                        btn.IsEnabled = true;
                                                     }
+                                                }
+                                                catch (Exception ex) {
+                                                    AbstractApplication.Log.Error("An error occured on checking a feature:", ex);
+                                                }
 
-                                                    ToolTipService.SetShowDuration(btn, 60000);
-                                                    // On build 22000 or later, features that need 22000
-                                                    // or later are locked and clicking them opens the
-                                                    // paid-edition promotion; features below that
-                                                    // threshold fall through to the lite-version check.
-                                                    if (OSVersionInfo.BuildVersion >= 22000 && actionObject.MinWindowsVersion >= 22000) {
-                                                        btn.donationFeatureClicked += (o, args) => {
-                                                            Application.Current.Dispatcher.Invoke(() => {
-                                                                this.win11PFixPromotion.Visibility = Visibility.Visible;
-                                                            });
-                                                        };
-                                                        btn.mainElement.IsEnabled = false;
-                                                        btn.isFullVersionFeature = true;
-                                                    }
-                                                    else if (AbstractApplication.AppInformation.Features.TipScreen && this.winAntiSpy.ForLiteVersionDisabled.Contains(actionObject.Feature)) {
-                                                        btn.donationFeatureClicked += (o, args) => {
-                                                            Application.Current.Dispatcher.Invoke(() => {
-                                                                TipScreenParameter parameter = new();
-                                                                parameter.AppInformation = AbstractApplication.AppInformation;
-                                                                parameter.Price = AbstractApplication.AppInformation.Price;
-                                                                parameter.Language = AbstractApplication.Language;
-                                                                TipScreenWindow screen = new(parameter, null);
+                                                if (category == ActionObject.CategoryType.updates) {
+                                                    btn.Text.Content = Helper.L.g(actionObject.Name);
+                                                }
+                                                else {
+                                                    btn.Text.Content = Helper.L.g(actionObject.Feature.ToString());
+                                                }
 
-                                                                _ = screen.ShowDialog();
-                                                            });
-                                                        };
-                                                        btn.isFullVersionFeature = true;
-                                                        btn.mainElement.IsEnabled = false;
-                                                    }
+                                                ToolTipService.SetShowDuration(btn, 60000);
+                                                // On build 22000 or later, features that need 22000
+                                                // or later are locked and clicking them opens the
+                                                // paid-edition promotion; features below that
+                                                // threshold fall through to the lite-version check.
+                                                if (OSVersionInfo.BuildVersion >= 22000 && actionObject.MinWindowsVersion >= 22000) {
+                                                    btn.donationFeatureClicked += (o, args) => {
+                                                        Application.Current.Dispatcher.Invoke(() => {
+                                                            this.win11PFixPromotion.Visibility = Visibility.Visible;
+                                                        });
+                                                    };
+                                                    btn.mainElement.IsEnabled = false;
+                                                    btn.isFullVersionFeature = true;
+                                                }
+                                                else if (AbstractApplication.AppInformation.Features.TipScreen && this.winAntiSpy.ForLiteVersionDisabled.Contains(actionObject.Feature)) {
+                                                    btn.donationFeatureClicked += (o, args) => {
+                                                        Application.Current.Dispatcher.Invoke(() => {
+                                                            TipScreenParameter parameter = new();
+                                                            parameter.AppInformation = AbstractApplication.AppInformation;
+                                                            parameter.Price = AbstractApplication.AppInformation.Price;
+                                                            parameter.Language = AbstractApplication.Language;
+                                                            TipScreenWindow screen = new(parameter, null);
 
-                                                    btn.click += this.btn_click;
-                                                    btn.OnOffNeedsRestart += this.btn_OnOffNeedsRestart;
-                                                    btn.showFeatureWarning += (sender, e) => {
-                                                        if (!this.Dispatcher.CheckAccess()) {
-                                                            this.Dispatcher.Invoke(() => {
-                                                                this.showMessageBox(Helper.L.g("FeatureWarning"), Helper.L.g("FeatureWarningDescription"));
-                                                            });
-                                                        }
-                                                        else {
+                                                            _ = screen.ShowDialog();
+                                                        });
+                                                    };
+                                                    btn.isFullVersionFeature = true;
+                                                    btn.mainElement.IsEnabled = false;
+                                                }
+
+                                                btn.click += this.btn_click;
+                                                btn.OnOffNeedsRestart += this.btn_OnOffNeedsRestart;
+                                                btn.showFeatureWarning += (sender, e) => {
+                                                    if (!this.Dispatcher.CheckAccess()) {
+                                                        this.Dispatcher.Invoke(() => {
                                                             this.showMessageBox(Helper.L.g("FeatureWarning"), Helper.L.g("FeatureWarningDescription"));
-                                                        }
-                                                    };
-                                                    btn.showRestartAppDialog += (sender, e) => {
-                                                        if (!this.Dispatcher.CheckAccess()) {
-                                                            this.Dispatcher.Invoke(() => {
-                                                                // Uses the static thisInstance, which App assigns,
-                                                                // rather than this.
-                                                                thisInstance.showMessageBox(Helper.L.g("FeatureWarning"), Helper.L.g("reboot" + ".restartappToolTip"));
-                                                            });
-                                                        }
-                                                        else {
-                                                            thisInstance.showMessageBox(Helper.L.g("FeatureWarning"), Helper.L.g("reboot" + ".restartappToolTip"));
-                                                        }
-                                                    };
-                                                    btn.OriginalToolTip = Helper.L.g(actionObject.Feature.ToString() + ".desc");
-                                                    if (this.winAntiSpy.ParanoidFeatures.Contains(btn.actionObject.Feature)) {
-                                                        btn.Recommendation += "\r\n" + Helper.L.g("descr" + ".recommendation");
-                                                    }
-
-                                                    // isDestChecked inverts for features that are on by
-                                                    // default: with DefaultWindowsState true, done or
-                                                    // wrownotset means unchecked, otherwise checked.
-                                                    bool isDestChecked = true;
-                                                    if (actionObject.DefaultWindowsState) {
-                                                        if (actionObjectIsSetState == WPState.StatusType.done || actionObjectIsSetState == WPState.StatusType.wrownotset) {
-                                                            isDestChecked = false;
-                                                        }
-                                                        else {
-                                                            isDestChecked = true;
-                                                        }
+                                                        });
                                                     }
                                                     else {
-                                                        if (actionObjectIsSetState == WPState.StatusType.done || actionObjectIsSetState == WPState.StatusType.unknown) {
-                                                            isDestChecked = true;
-                                                        }
-                                                        else {
-                                                            isDestChecked = false;
-                                                        }
+                                                        this.showMessageBox(Helper.L.g("FeatureWarning"), Helper.L.g("FeatureWarningDescription"));
                                                     }
+                                                };
+                                                btn.showRestartAppDialog += (sender, e) => {
+                                                    if (!this.Dispatcher.CheckAccess()) {
+                                                        this.Dispatcher.Invoke(() => {
+                                                            // Uses the static thisInstance, which App assigns,
+                                                            // rather than this.
+                                                            thisInstance.showMessageBox(Helper.L.g("FeatureWarning"), Helper.L.g("reboot" + ".restartappToolTip"));
+                                                        });
+                                                    }
+                                                    else {
+                                                        thisInstance.showMessageBox(Helper.L.g("FeatureWarning"), Helper.L.g("reboot" + ".restartappToolTip"));
+                                                    }
+                                                };
+                                                btn.OriginalToolTip = Helper.L.g(actionObject.Feature.ToString() + ".desc");
+                                                if (this.winAntiSpy.ParanoidFeatures.Contains(btn.actionObject.Feature)) {
+                                                    btn.Recommendation += "\r\n" + Helper.L.g("descr" + ".recommendation");
+                                                }
 
-                                                    btn.setTextsAndToolTipsByStates(isDestChecked);
+                                                // isDestChecked inverts for features that are on by
+                                                // default: with DefaultWindowsState true, done or
+                                                // wrownotset means unchecked, otherwise checked.
+                                                bool isDestChecked = true;
+                                                if (actionObject.DefaultWindowsState) {
+                                                    if (actionObjectIsSetState == WPState.StatusType.done || actionObjectIsSetState == WPState.StatusType.wrownotset) {
+                                                        isDestChecked = false;
+                                                    }
+                                                    else {
+                                                        isDestChecked = true;
+                                                    }
+                                                }
+                                                else {
+                                                    if (actionObjectIsSetState == WPState.StatusType.done || actionObjectIsSetState == WPState.StatusType.unknown) {
+                                                        isDestChecked = true;
+                                                    }
+                                                    else {
+                                                        isDestChecked = false;
+                                                    }
+                                                }
 
-                                                    sp.Children.Add(btn);
-                                                });
-                                            }
+                                                btn.setTextsAndToolTipsByStates(isDestChecked);
+
+                                                sp.Children.Add(btn);
+                                            });
                                         }
                                     }
                                 }
