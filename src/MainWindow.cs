@@ -508,8 +508,7 @@ public partial class MainWindow {
 
     /// <summary>
     /// Score = share of DefaultFeatures applicable to this build whose status is done. Example: 7
-    /// of 10 done gives 100/10*7 = 70%. Unlike the list, MaxWindowsVersion is inclusive here and
-    /// objects with both bounds count.
+    /// of 10 done gives 100/10*7 = 70%. As in the list, MaxWindowsVersion is exclusive.
     /// </summary>
     private void checkPercent() {
         double foundFeatures = 0;
@@ -518,9 +517,9 @@ public partial class MainWindow {
         foreach (ActionObject aobj in this.winAntiSpy.ActionObjects) {
             foreach (WPAntiSpy.Feature feature in this.winAntiSpy.DefaultFeatures) {
                 if (aobj.Feature.Equals(feature)) {
-                    if (aobj.MaxWindowsVersion != 0 && OSVersionInfo.BuildVersion <= aobj.MaxWindowsVersion && aobj.MinWindowsVersion != 0 && OSVersionInfo.BuildVersion >= aobj.MinWindowsVersion ||
+                    if (aobj.MaxWindowsVersion != 0 && OSVersionInfo.BuildVersion < aobj.MaxWindowsVersion && aobj.MinWindowsVersion != 0 && OSVersionInfo.BuildVersion >= aobj.MinWindowsVersion ||
                         aobj.MinWindowsVersion == 0 && aobj.MaxWindowsVersion == 0 ||
-                        aobj.MaxWindowsVersion != 0 && OSVersionInfo.BuildVersion <= aobj.MaxWindowsVersion && aobj.MinWindowsVersion == 0 ||
+                        aobj.MaxWindowsVersion != 0 && OSVersionInfo.BuildVersion < aobj.MaxWindowsVersion && aobj.MinWindowsVersion == 0 ||
                         aobj.MinWindowsVersion != 0 && OSVersionInfo.BuildVersion >= aobj.MinWindowsVersion && aobj.MaxWindowsVersion == 0) {
                         if (aobj.IsSet().status == WPState.StatusType.done) {
                             foundFeatures++;
