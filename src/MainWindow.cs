@@ -556,13 +556,13 @@ public partial class MainWindow {
     /// added; must run on the UI thread.
     /// </summary>
     private StackPanel getPanel(string? categoryName) {
-        Border oAuthDialog = new();
-        oAuthDialog.BorderBrush = Brushes.White;
-        oAuthDialog.BorderThickness = new Thickness(0);
-        oAuthDialog.Background = Brushes.White;
-        oAuthDialog.CornerRadius = new CornerRadius(10, 10, 10, 10);
-        oAuthDialog.Padding = new Thickness(5);
-        oAuthDialog.Margin = new Thickness(0, 0, 0, 10);
+        Border categoryCard = new();
+        categoryCard.BorderBrush = Brushes.White;
+        categoryCard.BorderThickness = new Thickness(0);
+        categoryCard.Background = Brushes.White;
+        categoryCard.CornerRadius = new CornerRadius(10, 10, 10, 10);
+        categoryCard.Padding = new Thickness(5);
+        categoryCard.Margin = new Thickness(0, 0, 0, 10);
 
         StackPanel stack = new();
         stack.Orientation = Orientation.Vertical;
@@ -587,9 +587,9 @@ public partial class MainWindow {
 
         _ = stack.Children.Add(sep);
 
-        oAuthDialog.Child = stack;
+        categoryCard.Child = stack;
 
-        _ = this.lbx1.Items.Add(oAuthDialog);
+        _ = this.lbx1.Items.Add(categoryCard);
 
         return stack;
     }
