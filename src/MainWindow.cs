@@ -439,16 +439,16 @@ public partial class MainWindow {
                                                         this.Dispatcher.Invoke(() => {
                                                             // Uses the static thisInstance, which App assigns,
                                                             // rather than this.
-                                                            thisInstance.showMessageBox(Helper.L.g("FeatureWarning"), Helper.L.g("reboot" + ".restartappToolTip"));
+                                                            thisInstance.showMessageBox(Helper.L.g("FeatureWarning"), Helper.L.g("reboot.restartappToolTip"));
                                                         });
                                                     }
                                                     else {
-                                                        thisInstance.showMessageBox(Helper.L.g("FeatureWarning"), Helper.L.g("reboot" + ".restartappToolTip"));
+                                                        thisInstance.showMessageBox(Helper.L.g("FeatureWarning"), Helper.L.g("reboot.restartappToolTip"));
                                                     }
                                                 };
                                                 btn.OriginalToolTip = Helper.L.g(actionObject.Feature.ToString() + ".desc");
                                                 if (this.winAntiSpy.ParanoidFeatures.Contains(btn.actionObject.Feature)) {
-                                                    btn.Recommendation += "\r\n" + Helper.L.g("descr" + ".recommendation");
+                                                    btn.Recommendation += "\r\n" + Helper.L.g("descr.recommendation");
                                                 }
 
                                                 // isDestChecked inverts for features that are on by
