@@ -267,8 +267,7 @@ public partial class MainWindow {
             }
         }
 
-        // Non-short-circuit OR; both flags are already computed, so the result is the same as ||.
-        if (showRestartMsg | showMsg) {
+        if (showRestartMsg || showMsg) {
             this.oneclickscreenwindow.Visibility = Visibility.Hidden;
             this.showMessageBox(Helper.L.g("FeatureWarning"), Helper.L.g("FeatureWarningDescription"));
         }
