@@ -299,9 +299,8 @@ public partial class MainWindow {
                 // getPanel rather than appended to an existing one.
                 Application.Current.Dispatcher.Invoke(() => { this.lbx1.Items.Clear(); });
 
-                foreach (Enum? categoryEnum in Enum.GetValues(typeof(ActionObject.CategoryType))) {
+                foreach (ActionObject.CategoryType category in Enum.GetValues(typeof(ActionObject.CategoryType))) {
                     try {
-                        ActionObject.CategoryType category = (ActionObject.CategoryType)categoryEnum;
                         bool foundActionObjects = false;
                         // A category header is added only when at least one action object belongs
                         // to it, so empty categories never show a panel.
