@@ -531,10 +531,9 @@ public partial class MainWindow {
             }
         }
 
-        // When no default feature applies, totalFeatures is 0, calc is infinity and percent
-        // becomes NaN (0 found) rather than throwing.
-        double calc = 100 / totalFeatures;
-        double percent = Math.Round(calc * foundFeatures);
+        // When no default feature applies, totalFeatures is 0, 100 / totalFeatures is infinity
+        // and percent becomes NaN (0 found) rather than throwing.
+        double percent = Math.Round(100 / totalFeatures * foundFeatures);
 
         this.circleControl.progressbar.Percentage = percent;
         this.circleControl.lblPercent.Content = percent.ToString() + "%";
