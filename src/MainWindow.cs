@@ -92,7 +92,7 @@ public partial class MainWindow {
             // animations disabled, forced so that it waits for the initial one instead of being
             // skipped.
             this.reloadFeatureList(false, false);
-            this.winAntiSpy.InitializationDone += (senderx, ex) => { this.reloadFeatureList(true, true); };
+            this.winAntiSpy.InitializationDone += (o, args) => { this.reloadFeatureList(true, true); };
 
             // The one-click screen appears automatically only on first run; showOneClickScreen
             // sets the flag.
