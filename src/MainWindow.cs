@@ -575,7 +575,7 @@ public partial class MainWindow {
         _ = sep.Children.Add(icon);
 
         Label sepName = new() {
-            FontFamily = new FontFamily("SegoeUI"),
+            FontFamily = new FontFamily("Segoe UI"),
             FontWeight = FontWeights.Bold,
             FontSize = 18,
             Content = categoryName
